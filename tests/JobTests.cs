@@ -118,18 +118,19 @@ public class JobTests {
 
 	[Fact]
 	public void AsteroidField () {
-		game.targetBigAsteroids = 2;
+		game.targetBigAsteroids = 5;
 		Game.Play("101");
 		GameObject rock = Assert.Single(game.trackedAsteroids);
-		Assert.InRange(Of<AsteroidRoll>(rock).size, 1.5f, 3.5f);
 		Assert.InRange(rock.transform.position.magnitude, 34.5f, 35);
 		Assert.True(Vector2.Dot(V(rock), rock.transform.position) < 0);
 
-		Game.Play("300");
-		Assert.Equal(2, game.trackedAsteroids.Count);
+		game.spawnInterval = 0;
+		Game.Play("10");
+		Assert.Equal(5, game.trackedAsteroids.Count);
+		Assert.All(game.trackedAsteroids, o => Assert.InRange(Of<AsteroidRoll>(o).size, 1.5f, 3.5f));
 		Object.Destroy(rock);
 		Game.Play("2");
-		Assert.Equal(2, game.trackedAsteroids.Count);
+		Assert.Equal(5, game.trackedAsteroids.Count);
 		Assert.DoesNotContain(rock, game.trackedAsteroids);
 	}
 

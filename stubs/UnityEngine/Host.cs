@@ -96,13 +96,14 @@ namespace UnityEngine {
 				b.transform.position += (Vector3)(b.velocity * Time.deltaTime);
 			}
 
-			List<CircleCollider2D> circles = live.SelectMany(o => o.GetComponents<CircleCollider2D>()).Where(c => c.enabled).ToList();
+			List<CircleCollider2D> circles = live.SelectMany(o => o.GetComponents<CircleCollider2D>()).ToList();
 			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
 			for(int i = 0; i < circles.Count; i++) {
 				for(int j = i + 1; j < circles.Count; j++) {
 					CircleCollider2D a = circles[i], b = circles[j];
 					Vector2 apart = a.transform.position - b.transform.position;
-					if(a.gameObject == b.gameObject || !a.attachedRigidbody && !b.attachedRigidbody) continue;
+					// A collider that a message disabled takes no further part in this step.
+					if(!a.enabled || !b.enabled || a.gameObject == b.gameObject || !a.attachedRigidbody && !b.attachedRigidbody) continue;
 					if(apart.magnitude >= Radius(a) + Radius(b)) continue;
 
 					bool first = now.Add((a, b)) && !touching.Contains((a, b));
