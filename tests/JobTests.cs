@@ -24,6 +24,7 @@ public class JobTests {
 	static ShieldedThing Shield (GameObject o) { return Of<ShieldedThing>(o); }
 	static void Hit (GameObject o, float amount) { o.SendMessage("TakeDamage", amount); }
 	static int Named (string name) { return Game.Count(o => o.name == name); }
+	static GameObject[] Rocks () { return Engine.objects.Where(o => o.activeInHierarchy && o.tag == "Asteroid").ToArray(); }
 	static GameObject Newest (string name) { return Engine.objects.Last(o => o.name == name && o.activeInHierarchy); }
 
 	static GameObject Make (Object prefab, float x, float y, float vx = 0, float vy = 0) {
@@ -153,7 +154,7 @@ public class JobTests {
 		rock.SendMessage("Impact", new Vector2(0.5f, 0));
 		Game.Play("1");
 		Assert.False(rock);
-		float[] sizes = Engine.objects.Where(o => o.activeInHierarchy && o.tag == "Asteroid").Select(o => Of<AsteroidRoll>(o).size).ToArray();
+		float[] sizes = Rocks().Select(o => Of<AsteroidRoll>(o).size).ToArray();
 		Assert.Equal(2, sizes.Length);
 		Assert.Equal(3, sizes.Sum(), 3);
 		Assert.Equal(effects + 1, Named("effect"));
@@ -174,7 +175,7 @@ public class JobTests {
 		Hit(small, 21);
 		Game.Play("1");
 		Assert.False(rock || small);
-		Assert.Equal(2, Game.Count(o => o.tag == "Asteroid"));
+		Assert.Equal(2, Rocks().Length);
 	}
 
 	[Fact]
@@ -262,9 +263,12 @@ public class JobTests {
 		Assert.Equal(100, Shield(Game.ship).shieldCurrent);
 
 		rock.transform.position = new Vector3(0, -2);
-		Game.Play("3");
+		Game.Play("1");
 		Assert.False(rock);
-		Assert.Equal(2, Game.Count(o => o.tag == "Asteroid"));
+		// Its pieces lie in the explosion too, but come after its first hit.
+		GameObject[] pieces = Rocks();
+		Game.Play("2");
+		Assert.Equal(2, pieces.Count(o => o));
 	}
 
 	[Fact]
