@@ -7,7 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static class Game {
-	public static GameObject controller, ship, gate, effect;
+	public static GameObject controller, ship, gate;
+	static GameObject effect;
 	public static Text[] hud;
 
 	static void Main () {
