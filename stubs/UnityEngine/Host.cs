@@ -101,10 +101,10 @@ namespace UnityEngine {
 			for(int i = 0; i < circles.Count; i++) {
 				for(int j = i + 1; j < circles.Count; j++) {
 					CircleCollider2D a = circles[i], b = circles[j];
-					Vector2 apart = a.transform.position - b.transform.position;
 					// A collider that a message disabled takes no further part in this step.
-					if(!a.enabled || !b.enabled || a.gameObject == b.gameObject || !a.attachedRigidbody && !b.attachedRigidbody) continue;
-					if(apart.magnitude >= Radius(a) + Radius(b)) continue;
+					if(!a.enabled || !b.enabled || a.gameObject == b.gameObject) continue;
+					Vector2 apart = a.transform.position - b.transform.position;
+					if(apart.magnitude >= Radius(a) + Radius(b) || !a.attachedRigidbody && !b.attachedRigidbody) continue;
 
 					bool first = now.Add((a, b)) && !touching.Contains((a, b));
 					if(a.isTrigger || b.isTrigger) {

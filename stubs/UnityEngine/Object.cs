@@ -121,8 +121,9 @@ namespace UnityEngine {
 			MethodInfo m = GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if(m == null) return false;
 			object[] args = null;
-			if(m.GetParameters().Length == 1) {
-				Type p = m.GetParameters()[0].ParameterType;
+			ParameterInfo[] parameters = m.GetParameters();
+			if(parameters.Length == 1) {
+				Type p = parameters[0].ParameterType;
 				args = new[] { value is IConvertible && value.GetType() != p ? Convert.ChangeType(value, p) : value };
 			}
 			m.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null);
