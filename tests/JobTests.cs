@@ -34,11 +34,10 @@ public class JobTests {
 		return o;
 	}
 	static GameObject Rock (float x, float y, float vx = 0, float vy = 0) { return Make(Resources.Load("Asterpoid"), x, y, vx, vy); }
-	static GameObject Gem (float x, float y, float vx = 0, float vy = 0) {
-		return Make(Of<AsteroidRoll>((GameObject)Resources.Load("Asterpoid")).gemProto, x, y, vx, vy);
-	}
+	static GameObject GemPrefab () { return Of<AsteroidRoll>((GameObject)Resources.Load("Asterpoid")).gemProto; }
+	static GameObject Gem (float x, float y, float vx = 0, float vy = 0) { return Make(GemPrefab(), x, y, vx, vy); }
 	GameObject Missile (float x, float y) { return Make(Of<UFOAI>(game.ufoProto).missilePrefab, x, y); }
-	GameObject Explosion (float x, float y) { return Make(Of<GemStuff>(Of<AsteroidRoll>((GameObject)Resources.Load("Asterpoid")).gemProto).explosion, x, y); }
+	GameObject Explosion (float x, float y) { return Make(Of<GemStuff>(GemPrefab()).explosion, x, y); }
 
 	[Fact]
 	public void SteerAndThrust () {
