@@ -39,7 +39,7 @@ public class AsteroidRoll : MonoBehaviour {
 		
 		// Distance travelled divided by radius, converted from radians to degrees, so the rock
 		// appears to roll.
-		float speed = rgbd.velocity.magnitude * Time.deltaTime / transform.localScale.x * 57.29578f;
+		float speed = rgbd.velocity.magnitude * Time.deltaTime / transform.localScale.x * Mathf.Rad2Deg;
 		transform.RotateAround(transform.position, axis, speed);
 	
 		// Drag only acts above driftSpeed, so fast rocks slow down but never come to rest.

@@ -139,7 +139,7 @@ public class PlayerControls : MonoBehaviour {
 		if(thrust > 0) {
 			Quaternion rotation = transform.rotation;
 			rotation.eulerAngles = new Vector3(0, 0, 
-			                                   57.29578f*Mathf.Atan2(steering.y, steering.x));
+			                                   Mathf.Rad2Deg*Mathf.Atan2(steering.y, steering.x));
 			transform.rotation = rotation;
 	
 			rgbd.angularVelocity = 0;

@@ -86,6 +86,7 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public const float PI = MathF.PI;
+		public const float Rad2Deg = 57.29578f;
 		public static float Sin (float f) { return MathF.Sin(f); }
 		public static float Cos (float f) { return MathF.Cos(f); }
 		public static float Atan2 (float y, float x) { return MathF.Atan2(y, x); }
