@@ -107,12 +107,11 @@ public class PlayerControls : MonoBehaviour {
 
 		rawControl = control;
 
-		float thrustOut;
 		bool playfieldHit = false;
 
 		// Outside the playfield, steering is forced toward the center and any charge is lost.
 		if(transform.position.magnitude > maxPlayfieldRadius) {
-			control = -(Vector2)transform.position;
+			control = -transform.position;
 			playfieldHit = true;
 
 			dashCharge = 0;
@@ -126,7 +125,6 @@ public class PlayerControls : MonoBehaviour {
 		// normalThrust.
 		thrust = Mathf.InverseLerp(deadZone, 1.0f, thrust);
 		thrust = Mathf.Clamp01(thrust);
-		thrustOut = thrust;
 	
 		thrust *= normalThrust;
 	
