@@ -11,12 +11,12 @@ public class UFOAI : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		GameObject gc = GameObject.FindGameObjectWithTag("GameController");
-		AudioSource spamSource = gc.GetComponent<AudioSource>();
+		AudioSource baseMusic = gc.GetComponent<AudioSource>();
 		AudioSource[] myAudios = GetComponents<AudioSource>();
 		// Both tracks start at the GameController music's position so they play in time with it;
 		// this needs two AudioSources here.
-		myAudios[0].timeSamples = spamSource.timeSamples;
-		myAudios[1].timeSamples = spamSource.timeSamples;
+		myAudios[0].timeSamples = baseMusic.timeSamples;
+		myAudios[1].timeSamples = baseMusic.timeSamples;
 	}
 	
 	void OnTriggerStay2D(Collider2D other) {
