@@ -6,10 +6,10 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test builds the example's scene anew and plays it through the stand-in's frame loop.
-public class JobTests {
+public class GameTests {
 	SpawnAsteroids game;
 
-	public JobTests () { Start(); }
+	public GameTests () { Start(); }
 
 	void Start () {
 		Game.Start();
