@@ -82,7 +82,7 @@ public class AsteroidRoll : MonoBehaviour {
 	}
 
 	public void Fracture() {
-		Vector2 perp = new Vector3(impactVector.y, -impactVector.x);
+		Vector2 perp = new Vector2(impactVector.y, -impactVector.x);
 		perp *= transform.localScale.x * childScaleFactor * 1.25f;
 
 		Vector2 p1 = transform.position;
