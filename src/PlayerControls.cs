@@ -92,8 +92,6 @@ public class PlayerControls : MonoBehaviour {
 			Cursor.lockState = CursorLockMode.Locked;
 			Cursor.visible = false;
 		}
-		
-		bool boost = Input.GetButton("Fire1");
 
 		// Mouse motion accumulates into a virtual stick capped at length 1.
 		mouseSteer += mouseMove;
