@@ -61,7 +61,7 @@ public static class Game {
 	}
 
 	public static int Count (Func<GameObject, bool> which) {
-		return Engine.objects.Count(o => o.activeInHierarchy && which(o));
+		return Engine.Live().Count(which);
 	}
 
 	static void Build () {

@@ -24,8 +24,8 @@ public class GameTests {
 	static ShieldedThing Shield (GameObject o) { return Of<ShieldedThing>(o); }
 	static void Hit (GameObject o, float amount) { o.SendMessage("TakeDamage", amount); }
 	static int Named (string name) { return Game.Count(o => o.name == name); }
-	static GameObject[] Rocks () { return Engine.objects.Where(o => o.activeInHierarchy && o.tag == "Asteroid").ToArray(); }
-	static GameObject Newest (string name) { return Engine.objects.Last(o => o.name == name && o.activeInHierarchy); }
+	static GameObject[] Rocks () { return Engine.Live().Where(o => o.tag == "Asteroid").ToArray(); }
+	static GameObject Newest (string name) { return Engine.Live().Last(o => o.name == name); }
 
 	static GameObject Make (Object prefab, float x, float y, float vx = 0, float vy = 0) {
 		GameObject o = (GameObject)Object.Instantiate(prefab, new Vector3(x, y), Quaternion.identity);

@@ -77,7 +77,8 @@ namespace UnityEngine {
 			if(Application.pending >= 0) Load(Application.pending);
 		}
 
-		static List<GameObject> Live () { return objects.Where(o => o.activeInHierarchy).ToList(); }
+		// The objects in play: prefabs and destroyed objects are left out.
+		public static List<GameObject> Live () { return objects.Where(o => o.activeInHierarchy).ToList(); }
 
 		static List<MonoBehaviour> Scripts (bool started) {
 			return Live().SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(m => m.started == started).ToList();

@@ -88,7 +88,7 @@ namespace UnityEngine {
 		}
 
 		public static GameObject FindGameObjectWithTag (string tag) {
-			return Engine.objects.FirstOrDefault(o => o.tag == tag && o.activeInHierarchy);
+			return Engine.Live().FirstOrDefault(o => o.tag == tag);
 		}
 	}
 
