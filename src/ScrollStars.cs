@@ -22,11 +22,11 @@ public class ScrollStars : MonoBehaviour {
 
 		starMaterial.mainTextureOffset = trueOffset; 
 		
-		Vector3 toCenter = transform.position;
+		Vector3 position = transform.position;
 		// z is matched so only the planar distance counts.
-		toCenter.z = track.position.z;
+		position.z = track.position.z;
 
-		Vector3 toTrack = track.position - toCenter;
+		Vector3 toTrack = track.position - position;
 		float dist = toTrack.magnitude;
 
 		// No pull inside softRadius, and full pull at hardRadius and beyond; 4.5 with defaults
