@@ -132,29 +132,29 @@ namespace UnityEngine {
 	}
 
 	public class Transform : Component {
-		Vector3 place;
+		Vector3 worldPosition;
 		public Vector3 localScale = new Vector3(1, 1, 1);
 		public Quaternion rotation = Quaternion.identity;
-		Transform up;
+		Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
 
 		// Children move along with their parent.
 		public Vector3 position {
-			get { return place; }
+			get { return worldPosition; }
 			set {
-				foreach(Transform child in children) child.position += value - place;
-				place = value;
+				foreach(Transform child in children) child.position += value - worldPosition;
+				worldPosition = value;
 			}
 		}
 
 		public Vector3 right { get { return rotation.Rotate(new Vector3(1, 0)); } }
 
 		public Transform parent {
-			get { return up; }
+			get { return parentTransform; }
 			set {
-				up?.children.Remove(this);
-				up = value;
-				up?.children.Add(this);
+				parentTransform?.children.Remove(this);
+				parentTransform = value;
+				parentTransform?.children.Add(this);
 			}
 		}
 
