@@ -59,7 +59,7 @@ public class GameTests {
 		Game.Play("30 MouseX=1");
 		// The mouse wins a step where both moved; its stick is capped at length 1.
 		Game.Play("1 MouseX=1 Vertical=-1");
-		Vector2 stick = (Of<PlayerControls>(Game.ship).aimer.transform.position - Game.ship.transform.position + (Vector3)(V(Game.ship) * 0.02f)) / 3;
+		Vector2 stick = (Of<PlayerControls>(Game.ship).aimer.transform.position - Game.ship.transform.position + (Vector3)(V(Game.ship) * Time.deltaTime)) / 3;
 		Assert.Equal(1, stick.x, 3);
 		Assert.Equal(0, stick.y, 3);
 		Assert.False(Cursor.visible);
